@@ -5,6 +5,7 @@ using Evrerel.Interfaces;
 using Evrerel.Translation;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Primitives;
 
 var translator = new ServiceCollection()
     .AddMemoryCache()
@@ -27,8 +28,13 @@ class MemoryCacheFactory(IMemoryCache cache) : ICacheFactory, ICacheService
 {
     public ICacheService GetCache(string name) => this;
 
-    public T GetOrCreate<T>(string key, TimeSpan expiration, Func<T> factory)
-        => cache.GetOrCreate(key, entry => { entry.AbsoluteExpirationRelativeToNow = expiration; return factory(); })!;
+    public T GetOrCreate<T>(string key, TimeSpan expiration, Func<T> factory, CancellationToken expirationToken)
+        => cache.GetOrCreate(key, entry =>
+        {
+            entry.AbsoluteExpirationRelativeToNow = expiration;
+            entry.AddExpirationToken(new CancellationChangeToken(expirationToken));
+            return factory();
+        })!;
 
     public void Remove(string key) => cache.Remove(key);
 }

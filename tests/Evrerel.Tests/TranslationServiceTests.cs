@@ -17,7 +17,7 @@ public class TranslationServiceTests
     {
         var factory = Substitute.For<ICacheFactory>();
         factory.GetCache("Lang").Returns(_cache);
-        _cache.GetOrCreate(default!, default, Arg.Any<Func<IDictionary<string, string>?>>())
+        _cache.GetOrCreate(default!, default, Arg.Any<Func<IDictionary<string, string>?>>(), default)
             .ReturnsForAnyArgs(call => call.Arg<Func<IDictionary<string, string>?>>()());
         _context.GetMultiLanguages("fr").Returns(new Dictionary<string, string> { ["Total"] = "Total: {0}", [""] = "{0}" });
         _context.GetValidLanguages().Returns(["en", "fr"]);
@@ -46,7 +46,7 @@ public class TranslationServiceTests
     {
         var service = Resolve();
         Assert.Equal("Total: {0}", service.Translate("Total"));
-        _cache.Received(1).GetOrCreate("Lang.fr", TimeSpan.FromDays(1), Arg.Any<Func<IDictionary<string, string>?>>());
+        _cache.Received(1).GetOrCreate("Lang.fr", TimeSpan.FromDays(1), Arg.Any<Func<IDictionary<string, string>?>>(), Arg.Any<CancellationToken>());
         Assert.Equal("Total", service.TranslateTo("Total", " "));
     }
 
@@ -76,6 +76,7 @@ public class TranslationServiceTests
         _context.GetValue("fr", "Orders.CustomerName").Returns("Nom du client");
         Assert.Equal("Customer Name", service.TranslateTo("Orders.CustomerName", "fr"));
         _context.Received(1).SetValue("en", "Orders.CustomerName", "Customer Name");
+        _cache.Received(1).GetOrCreate("Lang.fr", TimeSpan.FromDays(1), Arg.Any<Func<IDictionary<string, string>?>>(), Arg.Is<CancellationToken>(t => t.IsCancellationRequested));
         _context.ReceivedWithAnyArgs(1).SetValue(default!, default!, default!);
     }
 

@@ -2,8 +2,9 @@
  * Looks up a message code's text in a per-language dictionary and falls back to a readable default
  * when none is found. Each dictionary is cached for a day under "Lang." plus the language. The
  * default comes from the code's last dot segment and is written to every valid language that lacks
- * it. After that, the shared static reset token is cancelled and replaced. Formatting passes the
- * looked-up text through string.Format, and ClearCaches drops entries by their exact keys.
+ * it. After that, the shared static reset token, which every cached dictionary is tied to, is
+ * cancelled and replaced. Formatting passes the looked-up text through string.Format, and
+ * ClearCaches drops entries by their exact keys.
  */
 using System.Text.RegularExpressions;
 using Evrerel.Interfaces;
@@ -45,8 +46,10 @@ public class TranslationService : ITranslationService
             return code;
 
         // The language context is called only on a cache miss, and the result is reused for one
-        // day.
-        var langs = _cache.GetOrCreate("Lang." + lang, TimeSpan.FromDays(1), () => _langServcie.GetMultiLanguages(lang));
+        // day or until ResetCache cancels the token.
+        CancellationToken resetToken;
+        lock (_resetLock) resetToken = _resetCacheToken.Token;
+        var langs = _cache.GetOrCreate("Lang." + lang, TimeSpan.FromDays(1), () => _langServcie.GetMultiLanguages(lang), resetToken);
 
         if (langs != null && langs.TryGetValue(code, out var v))
             return v;
@@ -113,18 +116,22 @@ public class TranslationService : ITranslationService
     public string GetUserLanguage(string userId) => _preference.GetPreferenceValue("lang", userId) ?? "en";
     
     private static CancellationTokenSource _resetCacheToken = new();
+    private static readonly Lock _resetLock = new();
 
     public void ResetCache()
     {
-        if (_resetCacheToken != null!
-            && !_resetCacheToken.IsCancellationRequested
-            && _resetCacheToken.Token.CanBeCanceled)
+        lock (_resetLock)
         {
-            _resetCacheToken.Cancel();
-            _resetCacheToken.Dispose();
-        }
+            if (_resetCacheToken != null!
+                && !_resetCacheToken.IsCancellationRequested
+                && _resetCacheToken.Token.CanBeCanceled)
+            {
+                _resetCacheToken.Cancel();
+                _resetCacheToken.Dispose();
+            }
 
-        _resetCacheToken = new CancellationTokenSource();
+            _resetCacheToken = new CancellationTokenSource();
+        }
     }
 
     public void ClearCaches(string[] keys)
