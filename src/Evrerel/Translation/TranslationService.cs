@@ -26,13 +26,13 @@ public class TranslationService : ITranslationService
 {
     private readonly IPreferenceService _preference;
     private readonly ICacheService _cache;
-    private readonly IMultiLanguageContext _langServcie;
+    private readonly IMultiLanguageContext _langService;
 
     public TranslationService( IPreferenceService preference, ICacheFactory memoryCache, IMultiLanguageContext languageService )
     {
         _preference = preference;
         _cache = memoryCache.GetCache("Lang");
-        _langServcie = languageService;
+        _langService = languageService;
     }
 
     public string CurrentLanguage => _preference.Language;
@@ -49,7 +49,7 @@ public class TranslationService : ITranslationService
         // day or until ResetCache cancels the token.
         CancellationToken resetToken;
         lock (_resetLock) resetToken = _resetCacheToken.Token;
-        var langs = _cache.GetOrCreate("Lang." + lang, TimeSpan.FromDays(1), () => _langServcie.GetMultiLanguages(lang), resetToken);
+        var langs = _cache.GetOrCreate("Lang." + lang, TimeSpan.FromDays(1), () => _langService.GetMultiLanguages(lang), resetToken);
 
         if (langs != null && langs.TryGetValue(code, out var v))
             return v;
@@ -83,12 +83,12 @@ public class TranslationService : ITranslationService
                          (?<=[^A-Z])(?=[A-Z]) |
                          (?<=[A-Za-z])(?=[^A-Za-z])", RegexOptions.IgnorePatternWhitespace);
 
-            var languages = _langServcie.GetValidLanguages();
+            var languages = _langService.GetValidLanguages();
             value = rgx.Replace(name, " ");
             foreach (var lang in languages)
             {
-                if(_langServcie.GetValue(lang, code) is null) 
-                    _langServcie.SetValue(lang, code, value);
+                if(_langService.GetValue(lang, code) is null) 
+                    _langService.SetValue(lang, code, value);
             }
         }
 
