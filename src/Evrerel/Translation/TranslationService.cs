@@ -122,7 +122,7 @@ public class TranslationService : ITranslationService
     {
         lock (_resetLock)
         {
-            if (_resetCacheToken != null!
+            if (_resetCacheToken != null
                 && !_resetCacheToken.IsCancellationRequested
                 && _resetCacheToken.Token.CanBeCanceled)
             {
